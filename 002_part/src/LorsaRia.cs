@@ -26,8 +26,9 @@ internal sealed class UpdateRelease
 internal sealed class UpdaterForm : Form
 {
     private const string CurrentVersion = "4.0.3";
-    private const string CurrentDownloadUrl = "https://updates.example/downloads/BrivinixLibrary-4.0.3.exe";
-    private const string BootstrapUrl = "https://updates.example/api/bootstrap.php?version=4.0.3";
+    private static readonly string UpdateServer = Environment.GetEnvironmentVariable("BRIVINIX_UPDATE_SERVER") ?? "https://updates.example";
+    private static readonly string CurrentDownloadUrl = UpdateServer + "/downloads/BrivinixLibrary-4.0.3.exe";
+    private static readonly string BootstrapUrl = UpdateServer + "/api/bootstrap.php?version=4.0.3";
 
     private readonly Label versionLabel = new Label();
     private readonly Label notesLabel = new Label();
@@ -461,5 +462,16 @@ internal sealed class UpdaterForm : Form
     {
         try { if (!String.IsNullOrWhiteSpace(path) && File.Exists(path)) File.Delete(path); }
         catch { }
+    }
+}
+
+internal static class BrivinixUpdater
+{
+    [STAThread]
+    private static void Main ()
+    {
+        Application.EnableVisualStyles();
+        Application.SetCompatibleTextRenderingDefault(false);
+        Application.Run(new UpdaterForm());
     }
 }
