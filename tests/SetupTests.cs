@@ -8,6 +8,17 @@ public class SetupTests
 {
     private const string Executable = "百哥入库.exe";
 
+    // The client the setup carries: the stand-in embedded as the resource MideLio.exe.
+    internal static byte[] CarriedClient()
+    {
+        using (Stream resource = typeof(SetupForm).Assembly.GetManifestResourceStream("MideLio.exe"))
+        using (MemoryStream copy = new MemoryStream())
+        {
+            resource.CopyTo(copy);
+            return copy.ToArray();
+        }
+    }
+
     private static FormDriver ShowSetup(string folder)
     {
         Registry.CurrentUser.DeleteSubKeyTree(@"Software\MideLio", false);
@@ -24,13 +35,7 @@ public class SetupTests
         string executable = Path.Combine(folder, Executable);
         File.WriteAllText(executable + ".installing", "stale");
         File.WriteAllText(executable, "older client");
-        byte[] carried;
-        using (Stream resource = typeof(SetupForm).Assembly.GetManifestResourceStream("MideLio.exe"))
-        using (MemoryStream copy = new MemoryStream())
-        {
-            resource.CopyTo(copy);
-            carried = copy.ToArray();
-        }
+        byte[] carried = CarriedClient();
 
         using (FormDriver driver = ShowSetup(folder))
         {

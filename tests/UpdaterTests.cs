@@ -40,10 +40,9 @@ public class UpdaterTests : IDisposable
     private string Client(long size)
     {
         string path = Path.Combine(work, "served-" + size + ".exe");
-        using (Stream resource = typeof(SetupForm).Assembly.GetManifestResourceStream("MideLio.exe"))
-        using (FileStream file = File.Create(path))
+        File.WriteAllBytes(path, SetupTests.CarriedClient());
+        using (FileStream file = File.OpenWrite(path))
         {
-            resource.CopyTo(file);
             file.SetLength(Math.Max(size, file.Length));
         }
         return path;
