@@ -307,6 +307,11 @@ internal sealed class UpdaterForm : Form
         bool deleted = true;
         try
         {
+            // 先把新版放到目标旁边，旧版删除后只剩同目录改名。
+            string staged = targetPath + ".download";
+            TryDelete(staged);
+            File.Move(temporaryPath, staged);
+            temporaryPath = staged;
             if (installedTarget && String.Equals(Path.GetFullPath(targetPath), Path.GetFullPath(sourceExecutable), StringComparison.OrdinalIgnoreCase))
             {
                 // 必须在启动新版前删掉旧版。
