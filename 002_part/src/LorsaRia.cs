@@ -311,7 +311,6 @@ internal sealed class UpdaterForm : Form
             string staged = targetPath + ".download";
             TryDelete(staged);
             File.Move(temporaryPath, staged);
-            temporaryPath = staged;
             if (installedTarget && String.Equals(Path.GetFullPath(targetPath), Path.GetFullPath(sourceExecutable), StringComparison.OrdinalIgnoreCase))
             {
                 // 必须在启动新版前删掉旧版。
@@ -325,7 +324,7 @@ internal sealed class UpdaterForm : Form
             {
                 TryDelete(targetPath);
             }
-            File.Move(temporaryPath, targetPath);
+            File.Move(staged, targetPath);
             CreateDesktopShortcut(targetPath);
             Process.Start(new ProcessStartInfo
             {
