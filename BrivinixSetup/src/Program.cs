@@ -212,13 +212,13 @@ internal sealed class SetupForm : Form
         // Late binding through InvokeMember means no COM interop reference is needed for the shell
         // object.
         object link = shellType.InvokeMember("CreateShortcut", BindingFlags.InvokeMethod, null, shell, new object[] { shortcut });
-        Type pathType = link.GetType();
-        pathType.InvokeMember("TargetPath", BindingFlags.SetProperty, null, link, new object[] { target });
-        pathType.InvokeMember("WorkingDirectory", BindingFlags.SetProperty, null, link, new object[] { Path.GetDirectoryName(target) });
-        pathType.InvokeMember("Description", BindingFlags.SetProperty, null, link, new object[] { "百哥入库 4.0.3" });
+        Type linkType = link.GetType();
+        linkType.InvokeMember("TargetPath", BindingFlags.SetProperty, null, link, new object[] { target });
+        linkType.InvokeMember("WorkingDirectory", BindingFlags.SetProperty, null, link, new object[] { Path.GetDirectoryName(target) });
+        linkType.InvokeMember("Description", BindingFlags.SetProperty, null, link, new object[] { "百哥入库 4.0.3" });
         // The ",0" suffix selects the first icon embedded in the target executable.
-        pathType.InvokeMember("IconLocation", BindingFlags.SetProperty, null, link, new object[] { target + ",0" });
-        pathType.InvokeMember("Save", BindingFlags.InvokeMethod, null, link, null);
+        linkType.InvokeMember("IconLocation", BindingFlags.SetProperty, null, link, new object[] { target + ",0" });
+        linkType.InvokeMember("Save", BindingFlags.InvokeMethod, null, link, null);
     }
 
     /// <summary>
