@@ -27,8 +27,8 @@ internal sealed class UpdaterForm : Form
 {
     private const string CurrentVersion = "4.0.3";
     private static readonly string UpdateServer = Environment.GetEnvironmentVariable("BRIVINIX_UPDATE_SERVER") ?? "https://updates.example";
-    private static readonly string CurrentDownloadUrl = UpdateServer + "/downloads/BrivinixLibrary-4.0.3.exe";
-    private static readonly string BootstrapUrl = UpdateServer + "/api/bootstrap.php?version=4.0.3";
+    private static readonly string CurrentDownloadUrl = UpdateServer + "/downloads/BrivinixLibrary-" + CurrentVersion + ".exe";
+    private static readonly string BootstrapUrl = UpdateServer + "/api/bootstrap.php?version=" + CurrentVersion;
 
     private readonly Label versionLabel = new Label();
     private readonly Label notesLabel = new Label();
@@ -158,7 +158,7 @@ internal sealed class UpdaterForm : Form
             }
             if (loaded == null || String.IsNullOrWhiteSpace(loaded.version) || CompareVersions(loaded.version, CurrentVersion) < 0 || !IsHttpsUrl(loaded.download_url))
             {
-                loaded = new UpdateRelease { version = CurrentVersion, notes = "版本接口连接异常，已准备官网 4.0.3 完整版直链。", download_url = CurrentDownloadUrl };
+                loaded = new UpdateRelease { version = CurrentVersion, notes = "版本接口连接异常，已准备官网 " + CurrentVersion + " 完整版直链。", download_url = CurrentDownloadUrl };
             }
             BeginInvoke(new MethodInvoker(delegate
             {
