@@ -163,15 +163,14 @@ internal sealed class UpdaterForm : Form
             BeginInvoke(new MethodInvoker(delegate
             {
                 release = loaded;
-                var displayed = release;
-                int compared = CompareVersions(CurrentVersion, displayed.version);
-                forcedUpdate = displayed.mandatory && compared < 0;
+                int compared = CompareVersions(CurrentVersion, release.version);
+                forcedUpdate = release.mandatory && compared < 0;
                 versionLabel.Text = (compared < 0)
-                    ? "发现新版本 " + displayed.version + "    当前版本 " + CurrentVersion
+                    ? "发现新版本 " + release.version + "    当前版本 " + CurrentVersion
                     : "当前版本 " + CurrentVersion + "    可重新下载完整版";
-                notesLabel.Text = String.IsNullOrWhiteSpace(displayed.notes)
+                notesLabel.Text = String.IsNullOrWhiteSpace(release.notes)
                     ? "官网已发布可下载版本。"
-                    : displayed.notes.Replace("\n", "  ");
+                    : release.notes.Replace("\n", "  ");
                 statusLabel.Text = String.IsNullOrWhiteSpace(error)
                     ? "请选择保存目录后开始下载。"
                     : "版本接口连接异常，已切换官网固定下载地址。";
